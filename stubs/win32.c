@@ -87,6 +87,8 @@ int WritePrivateProfileStringA(const char *app, const char *key, const char *val
                 continue;
         }
         fputs(line, o);
+        if (line[strlen(line) - 1] != '\n')
+            fputc('\n', o);
     }
     if (!done && !in)
         fprintf(o, "[%s]\n", app);
