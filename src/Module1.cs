@@ -68,9 +68,9 @@ internal partial class Module1
         {
             end++;
         }
-        // The length does not include the terminating zero. The ANSI buffer is freed only after uw
+        // The length does not include the terminating zero. The ANSI buffer is freed only after assign
         // has used it.
-        uw(outStr, text, (uint)(end - text));
+        assign(outStr, text, (uint)(end - text));
         Marshal.FreeHGlobal(ansi);
     }
 
