@@ -12,7 +12,7 @@ internal partial class Module1
     /// <summary>
     /// Заменяет содержимое строки копией length байт с завершающим нулём и освобождает прежний текст.
     /// </summary>
-    internal static unsafe void assign(std.p* str, sbyte* text, uint length)
+    internal static unsafe void assign(std.str* str, sbyte* text, uint length)
     {
         sbyte* copy = (sbyte*)malloc((UIntPtr)(length + 1));
         Buffer.MemoryCopy(text, copy, length + 1, length);

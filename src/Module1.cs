@@ -59,7 +59,7 @@ internal partial class Module1
     /// <summary>
     /// Переводит управляемую строку в ANSI и записывает её в строку назначения.
     /// </summary>
-    internal static unsafe void MarshalString(std.p* outStr, string str)
+    internal static unsafe void MarshalString(std.str* outStr, string str)
     {
         IntPtr ansi = Marshal.StringToHGlobalAnsi(str);
         sbyte* text = (sbyte*)ansi.ToPointer();

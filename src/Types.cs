@@ -16,7 +16,7 @@ internal unsafe struct FileStruct
 namespace std
 {
     // Строка в неуправляемой памяти: ANSI-текст с завершающим нулём и его длина
-    internal unsafe struct p
+    internal unsafe struct str
     {
         internal sbyte* text;
         internal uint length;

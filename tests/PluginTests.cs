@@ -120,7 +120,7 @@ public unsafe class PluginTests
     [Fact]
     public void MarshalStringReplacesTextAndLength()
     {
-        std.p str = new std.p();
+        std.str str = new std.str();
         Module1.MarshalString(&str, "longer");
         Module1.MarshalString(&str, "abc");
         Assert.Equal(3u, str.length);
