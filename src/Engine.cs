@@ -39,9 +39,9 @@ internal partial class Module1
     {
         gen_airlite.mForm closed = null;
         // The window may not have its handle yet, so the close is retried.
-        while (!engine.Join(50) || CClass.cf != null)
+        while (!engine.Join(50) || Window.main != null)
         {
-            gen_airlite.mForm form = CClass.cf;
+            gen_airlite.mForm form = Window.main;
             if (form != null && form != closed && form.IsHandleCreated)
             {
                 form.BeginInvoke(new MethodInvoker(form.Close));

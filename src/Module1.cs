@@ -32,17 +32,17 @@ internal partial class Module1
     /// </summary>
     internal static void ShowMainForm()
     {
-        if (CClass.cf == null)
+        if (Window.main == null)
         {
-            CClass.cf = new gen_airlite.mForm();
-            // Application.Run blocks until the window closes. Clearing cf afterwards lets the next
+            Window.main = new gen_airlite.mForm();
+            // Application.Run blocks until the window closes. Clearing it afterwards lets the next
             // call open a new window.
-            Application.Run(CClass.cf);
-            CClass.cf = null;
+            Application.Run(Window.main);
+            Window.main = null;
         }
         else
         {
-            CClass.cf.BringToFront();
+            Window.main.BringToFront();
         }
     }
 

@@ -23,8 +23,8 @@ namespace std
     }
 }
 
-internal static class CClass
+internal static class Window
 {
     // The open main window, or null
-    internal static gen_airlite.mForm cf;
+    internal static gen_airlite.mForm main;
 }

@@ -38,11 +38,11 @@ public unsafe class PluginTests
 
     static mForm WaitForWindow(mForm old)
     {
-        while (CClass.cf == null || CClass.cf == old || !CClass.cf.IsHandleCreated)
+        while (Window.main == null || Window.main == old || !Window.main.IsHandleCreated)
         {
             Thread.Sleep(20);
         }
-        return CClass.cf;
+        return Window.main;
     }
 
     static Thread Config()
@@ -60,7 +60,7 @@ public unsafe class PluginTests
         WaitForWindow(null);
         Module1.spl_exit_studio();
         Plugin.Quit();
-        Assert.Null(CClass.cf);
+        Assert.Null(Window.main);
         Assert.Equal("77 1024 0 1", sent[0]);
     }
 
@@ -72,7 +72,7 @@ public unsafe class PluginTests
         Assert.True(Config().Join(5000));
         window.Invoke(new Action(window.Close));
         first.Join();
-        Assert.Null(CClass.cf);
+        Assert.Null(Window.main);
         Config();
         mForm next = WaitForWindow(window);
         next.Invoke(new Action(next.Close));
